@@ -860,7 +860,7 @@ namespace LANNOLIX.Localization
         /// </summary>
         private bool IsPokemonWithEffectTargetFilterProperties(IList<Tuple<string, string>> locParams)
         {
-            if (locParams.GetFirstOrEmptyString("effectaffected_filter_format") != "[pokemon]")
+            if (locParams.GetFirstOrEmptyString("effecttarget_filter_format") != "[pokemon]")
             {
                 return false;
             }
@@ -1354,13 +1354,13 @@ namespace LANNOLIX.Localization
                 return template;
             }
 
-            if (_staticStringProvider.TryGetString("move" + version + "_" + destination + "_any_any",
+            if (_staticStringProvider.TryGetString("move" + version + "_" + destination + "_any_" + status,
                     out template))
             {
                 return template;
             }
 
-            if (_staticStringProvider.TryGetString("move" + version + "_" + destination + "_any_" + status,
+            if (_staticStringProvider.TryGetString("move" + version + "_" + destination + "_any_any",
                     out template))
             {
                 return template;
@@ -1665,13 +1665,13 @@ namespace LANNOLIX.Localization
 
             if (displayExcept)
             {
-                var exceptVal = GetExceptPropertyVal("effectaffected", isPlural, locParams);
+                var exceptVal = GetExceptPropertyVal("effecttarget", isPlural, locParams);
                 template = template.Replace("[exceptpokemon_val]", exceptVal);
             }
 
             if (displayNon)
             {
-                var nonPropertyVal = GetNonPropertyVal("effectaffected", isPlural, locParams);
+                var nonPropertyVal = GetNonPropertyVal("effecttarget", isPlural, locParams);
                 template = template.Replace("[nonproperty_val]", nonPropertyVal);
             }
 

@@ -59,6 +59,7 @@ namespace LANNOLIX.Localization.Tests
             { "effectstatuseffect_type_poisoned", "Poisoned" },
             { "effectstatuseffect_type_burned", "Burned" },
             { "effecttarget_active_self", "Your Active Pokémon" },
+            { "effecttarget_bench_self", "Your Benched[nonproperty_val] Pokémon ([exceptpokemon_val])" },
             { "effectaffected_bench_self", "Your Benched Pokémon" },
             { "effectduration_single_string", "for [1] turn" },
             { "coin_single", "coin" },
@@ -175,6 +176,8 @@ namespace LANNOLIX.Localization.Tests
         [InlineData("[effectstatuseffects_val]", "effectstatuseffects=[poisoned][burned][asleep]", 0, "Burned")]
         [InlineData("Protect [effecttarget_val].", "effecttarget_player=[self];effecttarget_location=[active]", 0,
             "Protect your Active Pokémon.")]
+        [InlineData("Heal [effecttarget_val].", "effecttarget_player=[self];effecttarget_location=[bench];effecttarget_filter_properties=[nonex]", 0,
+            "Heal your Benched non-ex Pokémon (except ex).")]
         [InlineData("Heal [effectaffected_val].", "effectaffected_player=[self];effectaffected_location=[bench]", 0,
             "Heal your Benched Pokémon.")]
         [InlineData("[effectduration_val]", "", 1, "for 1 turn")]
