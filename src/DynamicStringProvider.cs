@@ -1583,10 +1583,10 @@ namespace LANNOLIX.Localization
             string version,
             List<Tuple<string, string>> locParams)
         {
-            var teraRadiationStendType = locParams.GetFirstOrEmptyString("effectaction");
+            var actionType = locParams.GetFirstOrEmptyString("effectaction");
             var name = string.Empty;
 
-            if (teraRadiationStendType == "specific")
+            if (actionType == "specific")
             {
                 if (!effectActionParam.hasAction)
                 {
@@ -1594,7 +1594,7 @@ namespace LANNOLIX.Localization
                 }
                 else if (int.TryParse(effectActionParam.actionSourceID, out _))
                 {
-                    teraRadiationStendType = effectActionParam.actionType;
+                    actionType = effectActionParam.actionType;
                     name = effectActionParam.actionName;
                 }
                 else
@@ -1603,7 +1603,7 @@ namespace LANNOLIX.Localization
                 }
             }
 
-            var params2 = teraRadiationStendType.Split(_bracketCharacters, StringSplitOptions.RemoveEmptyEntries)
+            var params2 = actionType.Split(_bracketCharacters, StringSplitOptions.RemoveEmptyEntries)
                 .Distinct()
                 .ToList();
 
