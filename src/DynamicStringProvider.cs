@@ -363,13 +363,12 @@ namespace LANNOLIX.Localization
                 else if (Regex.Match(field, @"effecttarget_val(.{0,15})").Success)
                 {
                     // The value is lowercased unless the placeholder sits at index 0 of the
-                    // template. The flag is true for a field in the middle of a sentence, not only
-                    // for plural cards.
-                    bool isMultipleCards = template.IndexOf("[" + field + "]") != 0;
+                    // template.
+                    bool isMidString = template.IndexOf("[" + field + "]") != 0;
                     var effectTargetVal = GetEffectTargetVal(
                         Regex.Match(field, @"effecttarget_val(.{0,15})").Groups[1].Value,
                         locParams,
-                        isMultipleCards
+                        isMidString
                     );
 
                     // A leading space in the value replaces the space before the placeholder,
@@ -389,11 +388,11 @@ namespace LANNOLIX.Localization
                 {
                     // This follows the same index-0 rule as the target field, so only a
                     // placeholder at the very start keeps its capital.
-                    bool isMultipleCards = template.IndexOf("[" + field + "]") != 0;
+                    bool isMidString = template.IndexOf("[" + field + "]") != 0;
                     var effectAffectedVal = GetEffectAffectedVal(
                         Regex.Match(field, @"effectaffected_val(.{0,15})").Groups[1].Value,
                         locParams,
-                        isMultipleCards
+                        isMidString
                     );
 
                     if (!string.IsNullOrEmpty(effectAffectedVal) &&
@@ -501,26 +500,26 @@ namespace LANNOLIX.Localization
                 {
                     // This is the same filter assembly and space/dash handling as in selection
                     // strings. The dash branch removes every '-' in the template.
-                    var attackedCardFilterString = GetFilterString(
+                    var filterString = GetFilterString(
                         Regex.Match(field, @"(.{5,12})_filter(.{0,15})").Groups[1].Value,
                         Regex.Match(field, @"(.{5,12})_filter(.{0,15})").Groups[2].Value,
                         locParams
                     );
 
-                    var hasPreSpace = attackedCardFilterString.Length > 0 && attackedCardFilterString[0] == ' ';
-                    var hasDash = attackedCardFilterString.Length > 0 && attackedCardFilterString[0] == '-';
+                    var hasPreSpace = filterString.Length > 0 && filterString[0] == ' ';
+                    var hasDash = filterString.Length > 0 && filterString[0] == '-';
 
                     if (hasPreSpace && !(template.IndexOf(" [" + field + "]") == -1))
                     {
-                        template = template.Replace(" [" + field + "]", attackedCardFilterString).Replace(" -", string.Empty);
+                        template = template.Replace(" [" + field + "]", filterString).Replace(" -", string.Empty);
                     }
                     else if (hasDash && !(template.IndexOf(" [" + field + "]") == -1))
                     {
-                        template = template.Replace("[" + field + "]", attackedCardFilterString).Replace("-", string.Empty);
+                        template = template.Replace("[" + field + "]", filterString).Replace("-", string.Empty);
                     }
                     else
                     {
-                        template = template.Replace("[" + field + "]", attackedCardFilterString).Replace(" -", string.Empty);
+                        template = template.Replace("[" + field + "]", filterString).Replace(" -", string.Empty);
                     }
                 }
                 else
@@ -615,13 +614,13 @@ namespace LANNOLIX.Localization
             var player = locParams.FirstOrDefault(x => x.Item1 == "target_player")?.Item2
                 .Replace("[", string.Empty)
                 .Replace("]", string.Empty) ?? "any";
-            var exceptPokemon = locParams.FirstOrDefault(x => x.Item1 == filterKey + "_self")?.Item2 ?? "any";
+            var self = locParams.FirstOrDefault(x => x.Item1 == filterKey + "_self")?.Item2 ?? "any";
             var pos = GetPosVal(filterKey, locParams);
             var key = "target" + version + pos + "_" + player;
 
-            var keyTop = "target" + version + "_self";
+            var keySelf = "target" + version + "_self";
 
-            if (exceptPokemon == "true" && _staticStringProvider.TryGetString(keyTop, out string template))
+            if (self == "true" && _staticStringProvider.TryGetString(keySelf, out string template))
             {
             }
             else if (!_staticStringProvider.TryGetString(key, out template))
@@ -1251,9 +1250,9 @@ namespace LANNOLIX.Localization
         /// <summary>
         /// Gives back the a determined energy format value.
         /// </summary>
-        private string GetEnergyFormatVal(string paramTarget, bool isPlural, IList<Tuple<string, string>> locParams)
+        private string GetEnergyFormatVal(string filterKey, bool isPlural, IList<Tuple<string, string>> locParams)
         {
-            var key = paramTarget + "_filter_format";
+            var key = filterKey + "_filter_format";
             var formats = locParams.GetFirstOrEmptyString(key);
 
             var params2 = formats.Split(_bracketCharacters, StringSplitOptions.RemoveEmptyEntries).Distinct().ToList();
