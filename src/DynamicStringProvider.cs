@@ -257,8 +257,8 @@ namespace LANNOLIX.Localization
                                 // Any field not handled above takes the selection parameter with
                                 // the same name. If there is none, the bare field name is inserted
                                 // without brackets.
-                                var value2 = locParams.FirstOrDefault(x => x.Item1 == field)?.Item2 ?? field;
-                                template = template.Replace("[" + field + "]", value2);
+                                var paramValue = locParams.FirstOrDefault(x => x.Item1 == field)?.Item2 ?? field;
+                                template = template.Replace("[" + field + "]", paramValue);
                             }
                         }
                     }
@@ -1040,14 +1040,14 @@ namespace LANNOLIX.Localization
                 {
                     if (
                         isPlural &&
-                        _staticStringProvider.TryGetString("stage_type_" + params2[i] + "_plural", out string s)
+                        _staticStringProvider.TryGetString("stage_type_" + params2[i] + "_plural", out string stageType)
                     )
                     {
-                        params2[i] = s;
+                        params2[i] = stageType;
                     }
-                    else if (_staticStringProvider.TryGetString("stage_type_" + params2[i], out s))
+                    else if (_staticStringProvider.TryGetString("stage_type_" + params2[i], out stageType))
                     {
-                        params2[i] = s;
+                        params2[i] = stageType;
                     }
                     else
                     {
@@ -1088,8 +1088,8 @@ namespace LANNOLIX.Localization
         {
             var key = filterKey + "_filter_format";
             var format = locParams.GetFirstOrEmptyString(key);
-            var key2 = filterKey + "_filter_energy_value";
-            var filterEnergyValue = locParams.GetFirstOrEmptyString(key2);
+            var energyValueKey = filterKey + "_filter_energy_value";
+            var filterEnergyValue = locParams.GetFirstOrEmptyString(energyValueKey);
 
             if (string.IsNullOrEmpty(format))
             {
