@@ -127,11 +127,11 @@ namespace LANNOLIX.Localization
                         // space before the placeholder, that space is swallowed along with the
                         // placeholder so no double space appears. Afterwards every " -" left in
                         // the template is removed.
-                        if (hasPreSpace && !(template.IndexOf(" [" + field + "]") == -1))
+                        if (hasPreSpace && template.IndexOf(" [" + field + "]") != -1)
                         {
                             template = template.Replace(" [" + field + "]", filterString).Replace(" -", string.Empty);
                         }
-                        else if (hasDash && !(template.IndexOf(" [" + field + "]") == -1))
+                        else if (hasDash && template.IndexOf(" [" + field + "]") != -1)
                         {
                             // This branch removes every '-' in the whole template, not only the
                             // one next to this field.
@@ -375,7 +375,7 @@ namespace LANNOLIX.Localization
                     // avoiding a double space. This method has no later space cleanup.
                     if (!string.IsNullOrEmpty(effectTargetVal) &&
                         effectTargetVal[0] == ' ' &&
-                        !(template.IndexOf(" [" + field + "]") == -1))
+                        template.IndexOf(" [" + field + "]") != -1)
                     {
                         template = template.Replace(" [" + field + "]", effectTargetVal);
                     }
@@ -397,7 +397,7 @@ namespace LANNOLIX.Localization
 
                     if (!string.IsNullOrEmpty(effectAffectedVal) &&
                         effectAffectedVal[0] == ' ' &&
-                        !(template.IndexOf(" [" + field + "]") == -1))
+                        template.IndexOf(" [" + field + "]") != -1)
                     {
                         template = template.Replace(" [" + field + "]", effectAffectedVal);
                     }
@@ -509,11 +509,11 @@ namespace LANNOLIX.Localization
                     var hasPreSpace = filterString.Length > 0 && filterString[0] == ' ';
                     var hasDash = filterString.Length > 0 && filterString[0] == '-';
 
-                    if (hasPreSpace && !(template.IndexOf(" [" + field + "]") == -1))
+                    if (hasPreSpace && template.IndexOf(" [" + field + "]") != -1)
                     {
                         template = template.Replace(" [" + field + "]", filterString).Replace(" -", string.Empty);
                     }
-                    else if (hasDash && !(template.IndexOf(" [" + field + "]") == -1))
+                    else if (hasDash && template.IndexOf(" [" + field + "]") != -1)
                     {
                         template = template.Replace("[" + field + "]", filterString).Replace("-", string.Empty);
                     }
@@ -628,8 +628,8 @@ namespace LANNOLIX.Localization
                 return string.Empty;
             }
 
-            bool displayNon = !(template.IndexOf("[nonproperty_val]", StringComparison.Ordinal) == -1);
-            bool displayExcept = !(template.IndexOf("[exceptpokemon_val]", StringComparison.Ordinal) == -1);
+            bool displayNon = template.Contains("[nonproperty_val]");
+            bool displayExcept = template.Contains("[exceptpokemon_val]");
             // The literal "player" never equals "any", so plurality here depends only on the
             // position: plural unless the position is "_active".
             bool isPlural = IsMultipleCards("player", pos);
@@ -1028,7 +1028,7 @@ namespace LANNOLIX.Localization
             var key = filterKey + "_filter_stage";
             var stage = locParams.GetFirstOrEmptyString(key);
 
-            var params2 = stage.Split(new[] { '[', ']' }, StringSplitOptions.RemoveEmptyEntries).Distinct().ToList();
+            var params2 = stage.Split(_bracketCharacters, StringSplitOptions.RemoveEmptyEntries).Distinct().ToList();
 
             for (var i = params2.Count - 1; i >= 0; i--)
             {
@@ -1096,9 +1096,9 @@ namespace LANNOLIX.Localization
                 return "card";
             }
 
-            bool isPokemon = !(format.IndexOf("[pokemon]", StringComparison.Ordinal) == -1);
-            bool isTrainer = !(format.IndexOf("trainer", StringComparison.Ordinal) == -1);
-            bool isEnergy = !(format.IndexOf("energy", StringComparison.Ordinal) == -1);
+            bool isPokemon = format.Contains("[pokemon]");
+            bool isTrainer = format.Contains("trainer");
+            bool isEnergy = format.Contains("energy");
             bool isEnergyCard = isEnergy && filterEnergyValue != "true";
 
             if (isPokemon)
@@ -1199,8 +1199,8 @@ namespace LANNOLIX.Localization
                 return string.Empty;
             }
 
-            bool displayNon = !(template.IndexOf("[nonproperty_val]", StringComparison.Ordinal) == -1);
-            bool displayExcept = !(template.IndexOf("[exceptpokemon_val]", StringComparison.Ordinal) == -1);
+            bool displayNon = template.Contains("[nonproperty_val]");
+            bool displayExcept = template.Contains("[exceptpokemon_val]");
             // A max of 0 or a missing max counts as plural; only exactly 1 can be singular, and an
             // active position also keeps it singular.
             bool isPlural = max != 1 && IsMultipleCards("player", pos);
@@ -1498,16 +1498,13 @@ namespace LANNOLIX.Localization
             var pos = GetPosVal("effectaffected", locParams);
             var key = "effectaffected" + version + pos + "_" + player;
 
-            if (_staticStringProvider.TryGetString(key, out string template))
-            {
-            }
-            else
+            if (!_staticStringProvider.TryGetString(key, out string template))
             {
                 return string.Empty;
             }
 
-            bool displayNon = !(template.IndexOf("[nonproperty_val]", StringComparison.Ordinal) == -1);
-            bool displayExcept = !(template.IndexOf("[exceptpokemon_val]", StringComparison.Ordinal) == -1);
+            bool displayNon = template.Contains("[nonproperty_val]");
+            bool displayExcept = template.Contains("[exceptpokemon_val]");
             bool isPlural = IsMultipleCards(player, pos);
 
             var stageVal = GetStageVal("effectaffected", isPlural, locParams, !displayNon);
@@ -1645,8 +1642,8 @@ namespace LANNOLIX.Localization
                 return string.Empty;
             }
 
-            bool displayNon = !(template.IndexOf("[nonproperty_val]", StringComparison.Ordinal) == -1);
-            bool displayExcept = !(template.IndexOf("[exceptpokemon_val]", StringComparison.Ordinal) == -1);
+            bool displayNon = template.Contains("[nonproperty_val]");
+            bool displayExcept = template.Contains("[exceptpokemon_val]");
             bool isPlural = IsMultipleCards(player, pos);
 
             var stageVal = GetStageVal("effecttarget", isPlural, locParams, !displayNon);
