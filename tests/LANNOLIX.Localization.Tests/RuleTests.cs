@@ -5,7 +5,7 @@ using Xunit;
 namespace LANNOLIX.Localization.Tests
 {
     /// <summary>
-    /// The rules and error paths the jobs rest on. Expected texts follow src/'s code and comments.
+    /// The rules and error paths the public methods rest on. Expected texts follow src/'s code and comments.
     /// </summary>
     public class RuleTests
     {

@@ -4,9 +4,9 @@ using Xunit;
 namespace LANNOLIX.Localization.Tests
 {
     /// <summary>
-    /// One test for each job the library does for its caller.
+    /// One end-to-end test for each public method the caller uses.
     /// </summary>
-    public class JobTests
+    public class EndToEndTests
     {
         [Fact]
         public void SelectionPrompt_FillsFilterAndCardName_ThenReplacesIcons()
