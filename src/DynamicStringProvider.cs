@@ -108,15 +108,15 @@ namespace LANNOLIX.Localization
                     // The pattern is unanchored: the prefix takes 5 to 12 characters before
                     // "_filter" and the suffix takes up to 15 after it. For example,
                     // "target_filter_2" gives filterKey "target" and version "_2".
-                    var foundTemplate = Regex.Match(
+                    var fieldMatch = Regex.Match(
                         field, @"(.{5,12})_filter(.{0,15})"
                     );
 
-                    if (foundTemplate.Success)
+                    if (fieldMatch.Success)
                     {
                         var filterString = GetFilterString(
-                            foundTemplate.Groups[1].Value,
-                            foundTemplate.Groups[2].Value,
+                            fieldMatch.Groups[1].Value,
+                            fieldMatch.Groups[2].Value,
                             locParams
                         );
 
@@ -147,11 +147,11 @@ namespace LANNOLIX.Localization
                     }
                     else
                     {
-                        foundTemplate = Regex.Match(
+                        fieldMatch = Regex.Match(
                             field, @"action_name"
                         );
 
-                        if (foundTemplate.Success)
+                        if (fieldMatch.Success)
                         {
                             template = template.Replace("[" + field + "]", contextData.actionInfoName);
                         }
@@ -178,24 +178,24 @@ namespace LANNOLIX.Localization
                         {
                             // The suffix after "move_destination" becomes the version part of the
                             // move key.
-                            foundTemplate = Regex.Match(field, @"move_destination(.{0,15})");
-                            if (foundTemplate.Success)
+                            fieldMatch = Regex.Match(field, @"move_destination(.{0,15})");
+                            if (fieldMatch.Success)
                             {
                                 template = template.Replace("[" + field + "]",
-                                    GetMoveDestination(foundTemplate.Groups[1].Value, locParams));
+                                    GetMoveDestination(fieldMatch.Groups[1].Value, locParams));
                             }
                             // GET TARGET DESTINATION
                             else
                             {
                                 // This uses the same prefix and suffix split as the filter
                                 // pattern, giving filterKey and version for GetTargetDestination.
-                                foundTemplate = Regex.Match(field,
+                                fieldMatch = Regex.Match(field,
                                     @"(.{5,12})_destination(.{0,15})");
 
-                                if (foundTemplate.Success)
+                                if (fieldMatch.Success)
                                 {
-                                    var value = GetTargetDestination(foundTemplate.Groups[1].Value,
-                                        foundTemplate.Groups[2].Value, locParams);
+                                    var value = GetTargetDestination(fieldMatch.Groups[1].Value,
+                                        fieldMatch.Groups[2].Value, locParams);
 
                                     template = template.Replace("[" + field + "]", value);
                                 }
@@ -203,13 +203,13 @@ namespace LANNOLIX.Localization
                                 // This check and the ones below are independent ifs, not else-ifs.
                                 // Each one runs even after an earlier one has already replaced the
                                 // field, and a later Replace then finds nothing to change.
-                                foundTemplate = Regex.Match(field, @"(.{5,12})_card");
-                                if (foundTemplate.Success)
+                                fieldMatch = Regex.Match(field, @"(.{5,12})_card");
+                                if (fieldMatch.Success)
                                 {
                                     // The card count comes from "<prefix>_max". Only a count of
                                     // exactly 1 picks the singular form.
                                     int numCards = locParams.GetFirstIntValueOrDefault(
-                                        foundTemplate.Groups[1].Value + "_max"
+                                        fieldMatch.Groups[1].Value + "_max"
                                     );
 
                                     template = template.Replace(
@@ -218,11 +218,11 @@ namespace LANNOLIX.Localization
                                     );
                                 }
 
-                                foundTemplate = Regex.Match(
+                                fieldMatch = Regex.Match(
                                     field, @"damage_counter"
                                 );
 
-                                if (foundTemplate.Success)
+                                if (fieldMatch.Success)
                                 {
                                     // The damage-counter form always reads "damage_max", whatever
                                     // the field's prefix is.
@@ -237,13 +237,13 @@ namespace LANNOLIX.Localization
                                     );
                                 }
 
-                                foundTemplate = Regex.Match(field, @"(.{5,12})_prizecard");
-                                if (foundTemplate.Success)
+                                fieldMatch = Regex.Match(field, @"(.{5,12})_prizecard");
+                                if (fieldMatch.Success)
                                 {
                                     // A missing or unparsable count becomes 0, which picks the
                                     // plural prize-card form.
                                     var numPrizeCardsString =
-                                        locParams.FirstOrDefault(x => x.Item1 == foundTemplate.Groups[1].Value + "_max")?.Item2 ??
+                                        locParams.FirstOrDefault(x => x.Item1 == fieldMatch.Groups[1].Value + "_max")?.Item2 ??
                                         "0";
 
                                     int.TryParse(numPrizeCardsString, out var numPrizeCards);
@@ -326,14 +326,14 @@ namespace LANNOLIX.Localization
             {
                 var field = matches[i].Groups[1].Value;
 
-                var foundTemplate = Regex.Match(field, @"effectenergy_val(.{0,15})");
+                var fieldMatch = Regex.Match(field, @"effectenergy_val(.{0,15})");
 
-                if (foundTemplate.Success)
+                if (fieldMatch.Success)
                 {
                     template = template.Replace(
                         "[" + field + "]",
                         GetEffectEnergyTypeVal(
-                            foundTemplate.Groups[1].Value,
+                            fieldMatch.Groups[1].Value,
                             locParams
                         )
                     );
@@ -420,11 +420,11 @@ namespace LANNOLIX.Localization
                 {
                     // An explicit parameter named exactly like the field wins. Otherwise the
                     // context number is shown without its sign, so -3 shows as "3".
-                    var effectParams = locParams.Find(effectParam => effectParam.Item1 == field);
+                    var fieldParam = locParams.Find(effectParam => effectParam.Item1 == field);
 
-                    if (effectParams != null && !string.IsNullOrEmpty(effectParams.Item2))
+                    if (fieldParam != null && !string.IsNullOrEmpty(fieldParam.Item2))
                     {
-                        template = template.Replace("[" + field + "]", effectParams.Item2);
+                        template = template.Replace("[" + field + "]", fieldParam.Item2);
                     }
                     else
                     {
@@ -449,11 +449,11 @@ namespace LANNOLIX.Localization
                 {
                     // The amount comes from a parameter named like the field when it parses.
                     // Otherwise it comes from the context number, and only exactly 1 is singular.
-                    var effectParams = locParams.Find(effectParam => effectParam.Item1 == field);
+                    var fieldParam = locParams.Find(effectParam => effectParam.Item1 == field);
 
-                    if (effectParams != null
-                        && !string.IsNullOrEmpty(effectParams.Item2)
-                        && int.TryParse(effectParams.Item2, out var damageCounterAmount))
+                    if (fieldParam != null
+                        && !string.IsNullOrEmpty(fieldParam.Item2)
+                        && int.TryParse(fieldParam.Item2, out var damageCounterAmount))
                     {
                         template = template.Replace(
                             "[" + field + "]",
